@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class God : Sun {
+
+	// Update is called once per frame
+	void Update () {
+		
+	}
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+
+public class PassMouseClick : MonoBehaviour {
+
+	/// <summary>
+	/// The collider sits two levels below the rotator: collider, then model with the Tile, then
+	/// rotator.
+	/// </summary>
+	public void OnMouseDown() {
+		Transform group = transform.parent; // model
+		Transform go = group.parent; // rotator
+		
+		Tile tile = group.GetComponent<Tile>();
+		if(tile != null) tile.OnClick();
+		
+		MouseDragAndAttach script = go.GetComponent<MouseDragAndAttach>();
+		if(script != null) script.OnTileClick();
+	}
+	
+	/// <summary>
+	/// Holding the right button while sweeping over tiles calls OnClick on each one, which removes
+	/// only on right button.
+	/// </summary>
+	public void OnMouseOver() {
+		if(Input.GetMouseButton(1)) {
+			Transform group = transform.parent; // model
+			Transform go = group.parent; // rotator
+			Tile tile = group.GetComponent<Tile>();
+			if(tile != null) tile.OnClick();
+		}
+	}
+	
+	public void OnMouseUp() {
+		Transform group = transform.parent; // model
+		Transform go = group.parent; // rotator
+		MouseDragAndAttach script = go.GetComponent<MouseDragAndAttach>();
+		if(script != null) script.onTileRelease();
+	}
+}
