@@ -184,7 +184,7 @@ public class Game : MonoBehaviour {
             {
                 x -= n;
             }
-            int y = indexFromMin / n;
+            int y = (indexFromMin - x) / n;
             Vector3 pos = new Vector3(x * gridSpacing, 0, y * gridSpacing);
             var zoneData = ZoneAt(pos);
             GameObject forced = null;

@@ -229,10 +229,9 @@ public class Hints : MonoBehaviour
                 && Time.time - lastMessageTime > 10
             ) {
                 displayedFlags |= 1 << 12;
-                Game.zone = Game.instance.zones[2];
-                // Here the border of the new zone is hidden, unlike the sun stage which hides the
-                // old one.
+                // As in the sun stage, the old zone's border is hidden before switching.
                 Game.zone.border.SetActive(false);
+                Game.zone = Game.instance.zones[2];
                 var turtle = GameObject.Find("turtle");
                 if (turtle != null) {
                     turtle.transform.localScale = new Vector3(4,4,4);

@@ -14,9 +14,7 @@ public class Sprout : MonoBehaviour {
 	IEnumerator Grow() {
 		float t = 0;
 		while(t < animLength) {
-			// Lerp clamps t to 1, so the object reaches full size after one second even if
-			// animLength is longer.
-			transform.localScale = Vector3.Lerp(Vector3.zero, finalSize, t);
+			transform.localScale = Vector3.Lerp(Vector3.zero, finalSize, t / animLength);
 			yield return new WaitForEndOfFrame();
 			t += Time.deltaTime;
 		}
