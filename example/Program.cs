@@ -30,6 +30,12 @@ public static class Program
 
     private static bool Run(string[] words)
     {
+        if (words.Length == 2 && (words[0] == "down" || words[0] == "up") && keys.Contains(words[1]))
+        {
+            Input.SetKey(words[1], words[0] == "down");
+            Engine.Step();
+            return true;
+        }
         float[] numbers = words.Skip(1).Select(w => float.TryParse(w, out var n) ? n : float.NaN).ToArray();
         if (numbers.Any(float.IsNaN) || words.Length == 0)
         {
@@ -37,15 +43,6 @@ public static class Program
         }
         switch (words[0])
         {
-            case "down":
-            case "up":
-                if (words.Length != 2 || !keys.Contains(words[1]))
-                {
-                    return false;
-                }
-                Input.SetKey(words[1], words[0] == "down");
-                Engine.Step();
-                return true;
             case "wait" when numbers.Length == 1:
                 for (int i = 0; i < Mathf.RoundToInt(numbers[0] / Engine.step) && !Application.quitRequested; i++)
                 {

@@ -30,7 +30,7 @@ public static class Scene
         var tile = Tile();
         var world = World("world", tile);
         var sun = Orbiter("sun", Sun.Orbiter.sun);
-        sun.AddComponent<Warm>().tmpPerSecTimesDistance = 0.5f;
+        sun.AddComponent<Warm>().tmpPerSecTimesDistance = 0.05f;
         var god = Orbiter("god", Sun.Orbiter.god);
 
         var life = SpecialWorld("life world", tile, new[] { new Int2(0, 0), new Int2(1, 0), new Int2(0, 1), new Int2(1, -1) });
@@ -44,7 +44,7 @@ public static class Scene
         var totem = SpecialWorld("heat totem", tile, new[] { new Int2(0, 0) });
         var heat = totem.GetComponent<CustomWorldInit>().tileSpawnData[0];
         heat.forceTemperature = heat.constantTemp = true;
-        heat.temperature = 0.8f;
+        heat.temperature = 0.3f;
         var water = SpecialWorld("water world", tile, new[] { new Int2(0, 0) });
         var spring = water.GetComponent<CustomWorldInit>().tileSpawnData[0];
         spring.forceHeight = spring.forceHumidity = true;
@@ -142,7 +142,7 @@ public static class Scene
     {
         var tile = Child("tile", prefabs.transform).AddComponent<Tile>();
         tile.temperatureChangePerSec = 2;
-        tile.coolingPerSecPerHeight = 0.05f;
+        tile.coolingPerSecPerHeight = 0.03f;
         tile.temperatureRange = new Vector2(-0.375f, 0.375f);
         tile.humidityRange = new Vector2(1, 2);
         tile.abundanceGrowthPerSec = 0.1f;
