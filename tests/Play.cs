@@ -13,7 +13,7 @@ public static class Play
     public static void Start(int seed = 1)
     {
         Scene.Load(seed);
-        Frames(0.1f);
+        Frames(0.5f);
     }
 
     public static void Frames(float seconds)

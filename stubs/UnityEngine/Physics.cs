@@ -77,7 +77,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public const float screenWidth = 800, screenHeight = 600;
+        private const float screenWidth = 800, screenHeight = 600;
         public float fieldOfView = 60;
 
         /// <summary>
