@@ -77,8 +77,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        private const float screenWidth = 800, screenHeight = 600;
-        public float fieldOfView = 60;
+        private const float screenWidth = 800, screenHeight = 600, fieldOfView = 60;
 
         /// <summary>
         /// The enabled camera tagged MainCamera.

@@ -97,11 +97,6 @@ namespace UnityEngine
             localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
         }
 
-        public void Rotate(Vector3 eulers)
-        {
-            localRotation = localRotation * Quaternion.Euler(eulers);
-        }
-
         public void Translate(float x, float y, float z)
         {
             position += rotation * new Vector3(x, y, z);
