@@ -110,10 +110,11 @@ public static class Program
             var life = tile.lifeObj.GetComponent<LifeView>();
             int units = life.transform.Cast<Transform>().Count(t => t.gameObject.activeSelf && !t.name.StartsWith("hut") && !t.name.StartsWith("city"));
             var infrastructure = life.transform.Cast<Transform>().FirstOrDefault(t => t.name.StartsWith("hut") || t.name.StartsWith("city"));
-            Console.WriteLine("  tile {0}: {1}, {2}, humidity {3}, height {4:F2}, life {5:F2} {6} ({7} units shown{8}), {9}{10}, water at {11:F2}",
+            Console.WriteLine("  tile {0}: {1}, {2}, humidity {3}, height {4:F2}, life {5:F2} {6} ({7} units shown{8}), {9}{10}{11}, water at {12:F2}",
                 coords, tile.name, Tile.TempToString(tile.temperature), tile.humidity, tile.height, tile.abundance, tile.intelligence,
                 units, infrastructure != null ? ", " + infrastructure.name : "", tile.infrastructure,
-                tile.GetComponentInChildren<IceCover>().mr.enabled ? ", ice" : "", tile.GetComponentInChildren<WaterLevel>().transform.localPosition.y);
+                tile.GetComponentInChildren<IceCover>().mr.enabled ? ", ice" : "", tile.toxic ? ", toxic" : "",
+                tile.GetComponentInChildren<WaterLevel>().transform.localPosition.y);
         }
         foreach (var body in Game.stars.Concat(Game.gods).Where(b => b != null))
         {

@@ -29,6 +29,14 @@ public static class Scene
         prefabs.SetActive(false);
         var tile = Tile();
         var world = World("world", tile);
+        var toxic = Tile().GetComponent<Tile>();
+        toxic.name = "toxic tile";
+        toxic.toxic = true;
+        toxic.height = 0.2f;
+        toxic.temperature = -0.75f;
+        toxic.humidity = 1;
+        world.GetComponent<World>().specialTiles = new[] { new SpecialWeight { prefab = toxic.gameObject, weight = 1 } };
+        world.GetComponent<World>().specialTileSpawnChance = 0.05f;
         var sun = Orbiter("sun", Sun.Orbiter.sun);
         sun.AddComponent<Warm>().tmpPerSecTimesDistance = 0.05f;
         var god = Orbiter("god", Sun.Orbiter.god);

@@ -22,6 +22,7 @@ public class JobTests
         var worlds = Play.WorldsNear(Vector3.zero, 40);
         Assert.True(worlds.Count > 30);
         Assert.Contains(worlds, w => w.GetComponent<CustomWorldInit>() != null);
+        Assert.Contains(worlds, w => w.tiles.Any(t => t.toxic && !t.FavorableForLife()));
         Assert.InRange(Flat(Game.stars.Single().transform.position).magnitude, 0.1f, 12);
         Assert.InRange(Flat(Game.gods.Single().transform.position).magnitude, 12.1f, 24);
     }
