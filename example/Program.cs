@@ -88,7 +88,7 @@ public static class Program
             Console.WriteLine("end screen: image alpha {0:F1}; \"{1}\" alpha {2:F1}; \"{3}\" alpha {4:F1}; music volume {5:F2}{6}; turtle at {7}",
                 end.image.canvasRenderer.GetAlpha(), end.wereWorld.text, end.wereWorld.canvasRenderer.GetAlpha(),
                 end.thanksForPlaying.text, end.thanksForPlaying.canvasRenderer.GetAlpha(), end.music.volume,
-                end.music.isPlaying ? "" : ", stopped", end.turtle.transform.position);
+                end.music.isPlaying ? "" : ", stopped", GameObject.Find("turtle").transform.position);
         }
         var camera = Camera.main.transform;
         Console.WriteLine("camera: at {0}, pitch {1:F0}, heading {2:F0}", camera.position, camera.parent.localRotation.eulerAngles.x, camera.rotation.eulerAngles.y);

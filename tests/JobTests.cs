@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -224,7 +225,8 @@ public class JobTests
         Play.Frames(41);
         Assert.Equal("Destroy it.\nPress Space.", hints.textField.text);
         Assert.False(hints.endscreen.activeSelf);
-        Play.Hold("space", 0.1f);
+        Play.Hold("space", 0.05f);
+        typeof(Program).GetMethod("Show", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         Play.Frames(13);
         var end = hints.endscreen.GetComponent<FadeIn>();
         Assert.True(hints.endscreen.activeSelf);
