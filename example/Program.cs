@@ -69,7 +69,7 @@ public static class Program
         return text.text.Trim('\n').Replace("\n", " / ");
     }
 
-    private static void Show()
+    public static void Show()
     {
         var hints = Game.hints;
         Console.WriteLine("time {0:F1} s", Time.time);

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -226,7 +225,7 @@ public class JobTests
         Assert.Equal("Destroy it.\nPress Space.", hints.textField.text);
         Assert.False(hints.endscreen.activeSelf);
         Play.Hold("space", 0.05f);
-        typeof(Program).GetMethod("Show", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        Program.Show();
         Play.Frames(13);
         var end = hints.endscreen.GetComponent<FadeIn>();
         Assert.True(hints.endscreen.activeSelf);
