@@ -89,10 +89,15 @@ public class Tile : MonoBehaviour {
 	public Infrastructure infrastructure;
 
 	/// <summary>
-	/// Moves toward the target by at most maxStepPerSec times deltaTime and never overshoots it.
+	/// Seconds since the tile's previous update; distant tiles update only every few seconds.
 	/// </summary>
-	private static float Lerp(float current, float target, float maxStepPerSec) {
-		float maxStep = maxStepPerSec * Time.deltaTime;
+	private float elapsed;
+
+	/// <summary>
+	/// Moves toward the target by at most maxStepPerSec times the elapsed time and never overshoots it.
+	/// </summary>
+	private float Lerp(float current, float target, float maxStepPerSec) {
+		float maxStep = maxStepPerSec * elapsed;
 		if (current > target) {
 			var diff = current - target;
 			if (diff < maxStep) return target;
@@ -187,7 +192,10 @@ public class Tile : MonoBehaviour {
 	}
 	
 	private IEnumerator UpdateTile() {
+		float lastUpdate = Time.time - Time.deltaTime;
 		while (true) {
+			elapsed = Time.time - lastUpdate;
+			lastUpdate = Time.time;
 
 			Vector3 localPos = transform.localPosition;
 			localPos.y = height;
@@ -197,7 +205,7 @@ public class Tile : MonoBehaviour {
 			
 			// Update temperature based on height
 			if (!temperatureConstant)
-				temperature -= coolingPerSecPerHeight  * height * Time.deltaTime;
+				temperature -= coolingPerSecPerHeight  * height * elapsed;
 
 			// Environment updates based on neighbors
 			if (neighbors.Any()) {
@@ -244,8 +252,8 @@ public class Tile : MonoBehaviour {
 
 			// Abundance may change based on circumstances
 			if (abundance > 0 && FavorableForLife())
-				abundance += abundanceGrowthPerSec * Time.deltaTime;
-			else abundance -= abundanceShrinkPerSec * Time.deltaTime;
+				abundance += abundanceGrowthPerSec * elapsed;
+			else abundance -= abundanceShrinkPerSec * elapsed;
 			abundance = Mathf.Clamp (abundance, 0, 1);
 			
 			// Abundant life propagates (migrates)
@@ -295,7 +303,7 @@ public class Tile : MonoBehaviour {
 		var unabundant = destinations.Where (t => t.abundance <= 0.1f);
 		var primitives = destinations.Where (t => t.intelligence < intelligence);
 		
-		var totalMigration = migratedAbundancePerSec * Time.deltaTime;
+		var totalMigration = migratedAbundancePerSec * elapsed;
 		// If no destination has 0.1 or less, the count is zero; foreach then runs zero times, so
 		// the division is harmless.
 		var individualMigration = totalMigration / unabundant.Count ();

@@ -58,6 +58,15 @@ public class JobTests
         Assert.True(tiles[0].abundance > 0.6f);
         Assert.All(tiles.Skip(1), t => Assert.True(t.abundance > 0));
         Assert.Contains(Game.player.tiles[0].name.Substring(0, 2), new[] { "Ka", "Mo", "Ta", "Ri", "Un" });
+
+        // A tile 20 units from the player updates every 4 s, by all 4 s.
+        var world = Play.FarWorld();
+        world.transform.position = new Vector3(20, 0, 0);
+        var distant = Play.AddTiles(world, new Int2(0, 0))[0];
+        distant.isPlayerTile = false;
+        distant.height = 1;
+        Play.Frames(4.5f);
+        Assert.InRange(distant.temperature, -0.13f, -0.11f);
     }
 
     [Fact]
