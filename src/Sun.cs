@@ -34,8 +34,9 @@ public class Sun : MonoBehaviour {
 		yPlane.Raycast(r, out distance);
 		Vector3 update = r.GetPoint(distance);
 
-		// Movement stops once the sun is 10 or more units from the player world.
-		if (Vector3.Distance(Game.player.transform.position, transform.position) < 10) 
+		// A sun 10 or more units from the player world can't be moved, nor moved that far.
+		if (Vector3.Distance(Game.player.transform.position, transform.position) < 10
+			&& Vector3.Distance(Game.player.transform.position, update) < 10)
 			transform.position = update;
 	}
 	

@@ -163,6 +163,11 @@ public class JobTests
         Sun.gettable = Sun.Orbiter.sun;
         var sun = Game.stars[0].transform;
         Play.Frames(0.1f);
+        Play.Point(sun.position);
+        Input.SetKey("mouse0", true);
+        Engine.Step();
+        Play.Point(new Vector3(12, 1, 0));
+        Assert.True(Vector3.Distance(sun.position, Vector3.zero) < 10);
         Play.Drag(sun.position, new Vector3(2, 1, 0));
         Play.Frames(1);
         Assert.Contains(sun.gameObject, Game.player.suns);
