@@ -74,7 +74,7 @@ public class FollowGravity : MonoBehaviour
         transform.localPosition = new Vector3(snappedLocalPosition.x, 0, snappedLocalPosition.y);
 
         Int2[] targetCoords = targetWorld.tileCoords;
-        Int2[] ourCoords = ourWorld.tileCoords.Select(c => c + ourOriginCoords).ToArray();
+        Int2[] ourCoords = ourWorld.tileCoords.Select(c => HexGrid.Rotate(c, Mathf.RoundToInt(ourYRotation.y)) + ourOriginCoords).ToArray();
 
         // Quickly find overlap by translating them so they're close together
         var pair = HexGrid.minDistancePair(targetCoords, ourCoords);
@@ -86,9 +86,7 @@ public class FollowGravity : MonoBehaviour
             // Maybe there is some simple consistent bug we're missing, but I do wonder if this is the optimal solution or if we shouldn't be less lazy.
             // The point is that this will be run once per possible transition so I don't think it matters too much.
             translation += dir;
-            // Shifting an already shifted array means each attempt adds to the earlier ones.
-            ourCoords = ourCoords.Select(c => c + translation).ToArray();
-            if (HexGrid.Overlap(targetCoords, ourCoords))
+            if (HexGrid.Overlap(targetCoords, ourCoords.Select(c => c + translation).ToArray()))
             {
                 // If there is still overlap the step is undone and the next direction is tried.
                 translation -= dir;
@@ -100,6 +98,13 @@ public class FollowGravity : MonoBehaviour
 
         }
         
+        // A world caught on top of the target's tiles steps out from the target's centre until clear.
+        var outward = HexGrid.Direction(ourOriginCoords, new Int2(0, 0));
+        while (outward.Length > 0 && HexGrid.Overlap(targetCoords, ourCoords.Select(c => c + translation).ToArray()))
+        {
+            translation += outward[0];
+        }
+
         // The coordinate shift is applied to the transform as a local position.
         Vector2 localTranslation = HexGrid.Position(translation);
         transform.localPosition += new Vector3(localTranslation.x, 0, localTranslation.y);

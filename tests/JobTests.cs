@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -123,19 +124,31 @@ public class JobTests
     [Fact]
     public void HoldingTheLeftButtonPullsNearWorldsIn()
     {
-        Play.Start();
-        var world = Play.WorldsNear(Vector3.zero, 6).First();
-        world.transform.position = new Vector3(3, 0, 0);
-        Play.Point(new Vector3(0, 0, 60));
-        Input.SetKey("mouse0", true);
-        Play.Frames(0.1f);
-        Assert.True(Game.player.GetComponent<Gravity>().UIring.activeSelf);
-        Play.Frames(3);
-        Input.SetKey("mouse0", false);
-        Engine.Step();
-        Assert.False(Game.player.GetComponent<Gravity>().UIring.activeSelf);
-        Assert.True(Game.player.tiles.Length > 1);
-        Assert.Empty(world.tiles);
+        // Unturned, a world is caught on a tile that joined in the frame before; turned, worlds
+        // are caught at an angle.
+        foreach (var turn in new[] { 0, 1f })
+        {
+            Play.Start();
+            Play.Hold("d", turn);
+            var worlds = Play.WorldsNear(Vector3.zero, 4);
+            var pulled = 1 + worlds.Sum(w => w.tiles.Length);
+            Play.Point(new Vector3(0, 0, 60));
+            Input.SetKey("mouse0", true);
+            Play.Frames(0.1f);
+            Assert.True(Game.player.GetComponent<Gravity>().UIring.activeSelf);
+            Play.Frames(4);
+            Input.SetKey("mouse0", false);
+            Engine.Step();
+            Assert.False(Game.player.GetComponent<Gravity>().UIring.activeSelf);
+            Assert.All(worlds, w => Assert.Empty(w.tiles));
+            // No tile is lost under another, and every world joins beside the others.
+            var joined = new HashSet<Int2> { new Int2(0, 0) };
+            for (int i = 0; i < 10; i++)
+            {
+                joined.UnionWith(joined.SelectMany(HexGrid.Neighbors).Where(Game.player.grid.IsOccupied).ToList());
+            }
+            Assert.Equal(pulled, joined.Count);
+        }
     }
 
     [Fact]
