@@ -204,7 +204,7 @@ public static class Scene
         world.tilePrefab = tile;
         var gravity = world.gameObject.AddComponent<FollowGravity>();
         gravity.enabled = false;
-        gravity.acceleration = 0.1f;
+        gravity.acceleration = 2;
         gravity.snapRange = 0.5f;
         gravity.ourWorld = world;
         world.gameObject.AddComponent<MouseDragAndAttach>();

@@ -18,7 +18,7 @@ public class FollowGravity : MonoBehaviour
     {
         // Speed grows each frame, so the pull gets faster while it lasts.
         velocity += acceleration * Time.deltaTime;
-        transform.position = Vector3.MoveTowards(transform.position, target.position, velocity);
+        transform.position = Vector3.MoveTowards(transform.position, target.position, velocity * Time.deltaTime);
         bool collided = false;
 
         // Tiles are copied first, because attaching moves them out of ourWorld.grid during the
