@@ -46,6 +46,11 @@ public class MouseDragAndAttach : MonoBehaviour
 
     public void onTileRelease()
     {
+        // Only a world that was picked up is dropped.
+        if (!this.isAttachedToMouse)
+        {
+            return;
+        }
         this.isAttachedToMouse = false;
         var closestTiles = world.tiles.Any(t => 
             Game.player.tiles.Any(u => (t.transform.position - u.transform.position).sqrMagnitude < snapDistance * snapDistance)
