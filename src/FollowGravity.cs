@@ -98,11 +98,12 @@ public class FollowGravity : MonoBehaviour
 
         }
         
-        // A world caught on top of the target's tiles steps out from the target's centre until clear.
-        var outward = HexGrid.Direction(ourOriginCoords, new Int2(0, 0));
-        while (outward.Length > 0 && HexGrid.Overlap(targetCoords, ourCoords.Select(c => c + translation).ToArray()))
+        // A world caught on top of the target's tiles steps out from the target's centre, or from
+        // its centre along the first direction, until clear.
+        var outward = HexGrid.Direction(ourOriginCoords, new Int2(0, 0)).DefaultIfEmpty(HexGrid.directions2[0]).First();
+        while (HexGrid.Overlap(targetCoords, ourCoords.Select(c => c + translation).ToArray()))
         {
-            translation += outward[0];
+            translation += outward;
         }
 
         // The coordinate shift is applied to the transform as a local position.

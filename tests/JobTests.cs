@@ -149,6 +149,14 @@ public class JobTests
             }
             Assert.Equal(pulled, joined.Count);
         }
+        // A world dragged onto the player's own tile is pulled in beside it.
+        Play.Start();
+        var world = Play.WorldsNear(Vector3.zero, 6).First(w => w.tiles.Length == 1);
+        var own = Game.player.tiles[0];
+        Play.Drag(world.tiles[0].transform.position, Vector3.zero);
+        Play.Hold("mouse0", 0.1f);
+        Assert.Contains(own, Game.player.tiles);
+        Assert.Contains(world.transform, Game.player.transform.Cast<Transform>());
     }
 
     [Fact]
