@@ -80,12 +80,12 @@ public class Hints : MonoBehaviour
             errorField.text = errorField.text.Substring(firstlinefeed + 1);
         }
         errorField.CrossFadeAlpha(1, 0.1f, true);
-        lastErrorTime = Time.time;
+        lastErrorTime = Time.realtimeSinceStartup;
         // Realtime wait keeps the timeout running while the game is paused via timeScale.
         yield return new WaitForSecondsRealtime(errorDisplayTime);
         // Only the coroutine of the latest error clears the field; older ones find lastErrorTime
-        // moved on and do nothing. Comparison uses Time.time while the wait used real time.
-        if (Time.time - lastErrorTime > errorDisplayTime) {
+        // moved on and do nothing.
+        if (Time.realtimeSinceStartup - lastErrorTime > errorDisplayTime) {
             errorField.CrossFadeAlpha(0, 0.1f, true);
             errorField.text = string.Empty;
         }

@@ -357,6 +357,8 @@ namespace UnityEngine
         public static float time { get { return frames * Engine.step; } }
         public static float timeSinceLevelLoad { get { return time; } }
         public static float deltaTime { get { return Engine.step; } }
+        // Nothing pauses here, so real time runs with game time.
+        public static float realtimeSinceStartup { get { return time; } }
 
         internal static void Advance()
         {
