@@ -50,6 +50,11 @@ public class Hints : MonoBehaviour
         MouseDragAndAttach.OnFailedConnect += OnFailedWorldConnection;
     }
 
+    private void OnDestroy()
+    {
+        MouseDragAndAttach.OnFailedConnect -= OnFailedWorldConnection;
+    }
+
     /// <summary>
     /// Reasons other than distance and overlap show no message.
     /// </summary>
