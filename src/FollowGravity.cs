@@ -98,8 +98,8 @@ public class FollowGravity : MonoBehaviour
 
         }
         
-        // A world caught on top of the target's tiles steps out from the target's centre, or from
-        // its centre along the first direction, until clear.
+        // A world caught on top of the target's tiles steps outward from the target's centre (along
+        // the first direction if it sits on that centre) until clear.
         var outward = HexGrid.Direction(ourOriginCoords, new Int2(0, 0)).DefaultIfEmpty(HexGrid.directions2[0]).First();
         while (HexGrid.Overlap(targetCoords, ourCoords.Select(c => c + translation).ToArray()))
         {
