@@ -16,14 +16,14 @@ public class GenerateBackground : MonoBehaviour
         int n = Random.Range(minItems, maxItems);
 		for(int i = 0; i < n; i++)
         {
-            // Uniform height in [-1,1] plus a uniform angle gives points spread evenly over the
-            // unit sphere.
-            float speculantConjugate = Random.Range(-1f, 1f);
-            // Radius of that slice, sqrt(1 - h²); h = 0.6 gives 0.8.
-            float radiusOfCircleOnZeroYPlaneInUnitSphere = Mathf.Sin(Mathf.Acos(speculantConjugate));
+            // A uniform x in [-1,1] plus a uniform angle gives points spread evenly over the unit
+            // sphere.
+            float xPosition = Random.Range(-1f, 1f);
+            // Radius of that slice, sqrt(1 - x²); x = 0.6 gives 0.8.
+            float radiusOfCircleInUnitSphere = Mathf.Sin(Mathf.Acos(xPosition));
             float randomRadianInCircleInUnitSphere = Random.Range(0f, 2 * Mathf.PI);
-            float yPosition = Mathf.Sin(randomRadianInCircleInUnitSphere) * radiusOfCircleOnZeroYPlaneInUnitSphere;
-            float anotherVariable = Mathf.Cos(randomRadianInCircleInUnitSphere) * radiusOfCircleOnZeroYPlaneInUnitSphere;
+            float yPosition = Mathf.Sin(randomRadianInCircleInUnitSphere) * radiusOfCircleInUnitSphere;
+            float zPosition = Mathf.Cos(randomRadianInCircleInUnitSphere) * radiusOfCircleInUnitSphere;
             Sprite sprite = sprites[Random.Range(0, sprites.Length)];
             // Each sprite gets its own spinner parent, so SlowlyRotate turns it around the centre.
             GameObject spinner = new GameObject();
@@ -35,7 +35,7 @@ public class GenerateBackground : MonoBehaviour
             spinner.transform.SetParent(transform);
             // The unit-sphere point is scaled out to a random distance between minRadius and
             // maxRadius.
-            item.transform.localPosition = new Vector3(speculantConjugate, yPosition, anotherVariable) * Random.Range(minRadius, maxRadius);
+            item.transform.localPosition = new Vector3(xPosition, yPosition, zPosition) * Random.Range(minRadius, maxRadius);
             // Facing the centre first, then rolling by a random angle.
             item.transform.LookAt(Vector3.zero);
             item.transform.Rotate(new Vector3(0, 0, 1), Random.Range(0f, 360f));
