@@ -8,18 +8,18 @@ public class Warm : MonoBehaviour {
 	void Update () {
 		Collider[] colliders = Physics.OverlapSphere(transform.position, radius);
 		foreach(Collider col in colliders) {
-			Tile T = col.GetComponentInParent<Tile>();
-			if(T == null) continue;
+			Tile tile = col.GetComponentInParent<Tile>();
+			if(tile == null) continue;
 
-			// This is the squared distance, so heating falls off with the square: at 5 units the
-			// rate is 2.5/25 = 0.1 per second.
-			float distance = Vector3.SqrMagnitude(transform.position - T.transform.position);
+			// Heating falls off with the squared distance: at 5 units the rate is 2.5/25 = 0.1 per
+			// second.
+			float squaredDistance = Vector3.SqrMagnitude(transform.position - tile.transform.position);
 			
 			// Suns only warm tiles below 0.4; they never cool them.
-			if(T.temperature < 0.4f)
-				T.temperature += tmpPerSecTimesDistance / distance * Time.deltaTime;
+			if(tile.temperature < 0.4f)
+				tile.temperature += tmpPerSecTimesDistance / squaredDistance * Time.deltaTime;
 
-			T.temperature = Mathf.Clamp(T.temperature, -1, 1);
+			tile.temperature = Mathf.Clamp(tile.temperature, -1, 1);
 		}
 	}
 }
