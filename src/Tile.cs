@@ -220,14 +220,13 @@ public class Tile : MonoBehaviour {
 				}
 				
 				// Humidity spreads to lowlands
-				var lowerNeighbors = neighbors.Where(t => t.height > height);
-				// This picks neighbours that stand higher; humidity ends up one below their
-				// wettest.
-				if (lowerNeighbors.Any()) {
-					var maxLowerHumidity = lowerNeighbors.Max (t => t.humidity);
-					if (maxLowerHumidity > 0) {
-						if (maxLowerHumidity - 1 > humidity)
-							humidity = maxLowerHumidity - 1;
+				var higherNeighbors = neighbors.Where(t => t.height > height);
+				// Humidity ends up one below the wettest higher neighbour.
+				if (higherNeighbors.Any()) {
+					var maxHigherHumidity = higherNeighbors.Max (t => t.humidity);
+					if (maxHigherHumidity > 0) {
+						if (maxHigherHumidity - 1 > humidity)
+							humidity = maxHigherHumidity - 1;
 					}
 				}
 
@@ -276,7 +275,7 @@ public class Tile : MonoBehaviour {
 					// Rises one level at a time, at most to Advanced, and stays below the world's
 					// allowedIntelligence.
 					if (maximumLocalIntelligence >= intelligence && maximumLocalIntelligence < world.allowedIntelligence)
-						intelligence = (Intelligence)Mathf.Min((int)intelligence + 1, 3);
+						intelligence = (Intelligence)Mathf.Min((int)intelligence + 1, (int)Intelligence.Advanced);
 				}
 			}
 			
