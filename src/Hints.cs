@@ -208,7 +208,7 @@ public class Hints : MonoBehaviour
             && Time.time - lastMessageTime > 10
         ) {
             // has a tile evolved?
-            if (Game.player.tiles.Where(t => ((int)t.intelligence) >= 1).Count() > 3) {
+            if (Game.player.tiles.Where(t => t.intelligence >= Tile.Intelligence.Feral).Count() > 3) {
                 displayedFlags |= 1 << 9;
                 StartCoroutine(UpdateText("You are thriving.\nGet god."));
                 Sun.gettable = Sun.Orbiter.god;
@@ -256,8 +256,8 @@ public class Hints : MonoBehaviour
 
         // CITIES
         if ((displayedFlags & 0x4000) == 0) {
-            // Ends the game when more than 24 tiles reach intelligence value 3 or higher.
-            if (Game.player.tiles.Where(t => ((int)t.intelligence) >= 3).Count() > 24) {
+            // Ends the game when more than 24 tiles are Advanced.
+            if (Game.player.tiles.Where(t => t.intelligence >= Tile.Intelligence.Advanced).Count() > 24) {
                 displayedFlags |= 1 << 14;
                 StartCoroutine(Finale());
             }
