@@ -33,7 +33,7 @@ public class World : MonoBehaviour {
 		int worldSize = isPlayer ? 1 : UnityEngine.Random.Range(zone.minWorldSize, zone.maxWorldSize);
 		
 		// Place first tile
-		var firstTile = Instantiate(tilePrefab) as GameObject;
+		var firstTile = Instantiate(tilePrefab);
 		firstTile.transform.SetParent(transform);
 		firstTile.transform.localPosition = Vector3.zero;
 		Tile firstT = firstTile.GetComponent<Tile>();
@@ -59,7 +59,7 @@ public class World : MonoBehaviour {
 			// The local name shadows the field, so this.tilePrefab is needed for the default.
 			var tilePrefab = isSpecial ? SpecialWeight.weightedRandom(specialTiles) : this.tilePrefab;
 
-			var newTile = Instantiate(tilePrefab) as GameObject;
+			var newTile = Instantiate(tilePrefab);
 			newTile.transform.SetParent(transform);
 			var pos = HexGrid.Position(newCoord);
 			newTile.transform.localPosition = new Vector3(pos.x, 0, pos.y);
