@@ -16,8 +16,7 @@ public class Movement : MonoBehaviour
         float rot = Input.GetAxis("Horizontal") * turnSpeed * Time.deltaTime;
         transform.Rotate(Vector3.up, rot);
 
-        Vector3 movement;
-        movement = new Vector3();
+        Vector3 movement = new Vector3();
         movement.z += Input.GetAxis("Vertical") * movementSpeed * Time.deltaTime;
         movement.x += Input.GetAxis("Diagonal") * strafeSpeed * Time.deltaTime;
         movement = transform.rotation * movement;

@@ -12,8 +12,7 @@ public class Orbit : MonoBehaviour {
 	/// </summary>
 	private float degsPerSecond {
 		get {
-			float degs = 360f;
-			return degs / cycleTime;
+			return 360f / cycleTime;
 		}
 	}
 
