@@ -7,13 +7,13 @@ public class PassMouseClick : MonoBehaviour {
 	/// rotator.
 	/// </summary>
 	public void OnMouseDown() {
-		Transform group = transform.parent; // model
-		Transform go = group.parent; // rotator
+		Transform model = transform.parent;
+		Transform rotator = model.parent;
 		
-		Tile tile = group.GetComponent<Tile>();
+		Tile tile = model.GetComponent<Tile>();
 		if(tile != null) tile.OnClick();
 		
-		MouseDragAndAttach script = go.GetComponent<MouseDragAndAttach>();
+		MouseDragAndAttach script = rotator.GetComponent<MouseDragAndAttach>();
 		if(script != null) script.OnTileClick();
 	}
 	
@@ -23,17 +23,16 @@ public class PassMouseClick : MonoBehaviour {
 	/// </summary>
 	public void OnMouseOver() {
 		if(Input.GetMouseButton(1)) {
-			Transform group = transform.parent; // model
-			Transform go = group.parent; // rotator
-			Tile tile = group.GetComponent<Tile>();
+			Transform model = transform.parent;
+			Tile tile = model.GetComponent<Tile>();
 			if(tile != null) tile.OnClick();
 		}
 	}
 	
 	public void OnMouseUp() {
-		Transform group = transform.parent; // model
-		Transform go = group.parent; // rotator
-		MouseDragAndAttach script = go.GetComponent<MouseDragAndAttach>();
+		Transform model = transform.parent;
+		Transform rotator = model.parent;
+		MouseDragAndAttach script = rotator.GetComponent<MouseDragAndAttach>();
 		if(script != null) script.onTileRelease();
 	}
 }
