@@ -18,10 +18,10 @@ public class Chase : MonoBehaviour {
             target = go.transform;
         }
         transform.position = target.position;
-        float x1 = target.rotation.eulerAngles.y;
-        float x2 = transform.rotation.eulerAngles.y;
+        float targetYaw = target.rotation.eulerAngles.y;
+        float ourYaw = transform.rotation.eulerAngles.y;
         // Yaw difference brought into 0..360; target 10 and self 350 give 20.
-        float dist1 = x1 - x2;
+        float dist1 = targetYaw - ourYaw;
         while(dist1 < 0)
         {
             dist1 += 360;
