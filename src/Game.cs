@@ -105,10 +105,10 @@ public class Game : MonoBehaviour {
     public ZoneData ZoneAt(Vector3 pos)
     {
         // Compared against radiusSquared, so no square root is needed.
-        float radius = Vector3.SqrMagnitude(pos);
+        float radiusSquared = Vector3.SqrMagnitude(pos);
         int i = 0;
         // Takes the first zone whose radius covers pos; beyond all radii the last zone is used.
-        for(; zones.Length - 1 > i && zones[i].radiusSquared < radius; i++) { }
+        for(; zones.Length - 1 > i && zones[i].radiusSquared < radiusSquared; i++) { }
         return zones[i];
     }
 
