@@ -52,10 +52,10 @@ public class MouseDragAndAttach : MonoBehaviour
             return;
         }
         this.isAttachedToMouse = false;
-        var closestTiles = world.tiles.Any(t => 
+        var closeEnough = world.tiles.Any(t => 
             Game.player.tiles.Any(u => (t.transform.position - u.transform.position).sqrMagnitude < snapDistance * snapDistance)
         );
-        if (closestTiles)
+        if (closeEnough)
         {
             AttachToPlayer();
         }
