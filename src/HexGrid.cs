@@ -109,8 +109,8 @@ public class HexGrid
         Mathf.RoundToInt(position.x) :
         Mathf.RoundToInt(position.x - 0.5f);
         
-        Int2 offsetsquish = new Int2(j, i);
-        return OffsetToAxial(offsetsquish);
+        Int2 offset = new Int2(j, i);
+        return OffsetToAxial(offset);
     }
 
     public static Int2 Coordinates(Tile tile) {
