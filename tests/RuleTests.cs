@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules that the jobs rest on, related cases grouped.
+/// The rules that play rests on, related cases grouped.
 /// </summary>
 public class HexGridTests
 {

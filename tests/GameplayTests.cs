@@ -5,9 +5,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test a job, each through the example's scene as a player plays it.
+/// One test for each thing a player does, through the example's scene as a player plays it.
 /// </summary>
-public class JobTests
+public class GameplayTests
 {
     private static Vector3 Flat(Vector3 v)
     {
